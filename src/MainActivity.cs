@@ -21,6 +21,7 @@ using Android.Support.V4.View;
 using System.Text.RegularExpressions;
 using Android.Graphics;
 using Android.Gms.Ads;
+using NorraLor;
 
 namespace Draverel
 {
@@ -41,7 +42,7 @@ namespace Draverel
         protected static WebView webView;
         protected static ImageView readButton;
         private const string MY_AD_UNIT_ID = "ca-app-pub-7349126561016995/1170354060";
-        private const string HTML_TAG_PATTERN = "^[a-zA-Z0-9]+$";
+        private const string HTML_TAG_PATTERN = "<[^>]*>";
         private const int REUTERS_START_POSITION = 31;
         private const int START_POSITION = 34;
         private const int CNN_START_POSITION = 300;
@@ -89,6 +90,7 @@ namespace Draverel
                 {
                     speak.playMediaPlayer(1);
                     mProgressDialog.Dismiss();
+                    _SavedURL = webView.Url;
                 }
                 else
                 {                    
@@ -616,7 +618,7 @@ namespace Draverel
 
 				HttpWebResponse responseReader = (HttpWebResponse)requestReader.GetResponse();
 
-				Stream streamResponse = responseReader.GetResponseStream();
+				System.IO.Stream streamResponse = responseReader.GetResponseStream();
 				StreamReader streamRead = new StreamReader (streamResponse);
 
                 //Retrieve full text from URL
@@ -780,9 +782,8 @@ namespace Draverel
 		private static string StripHTML(string inputString)
 		{            
             HtmlToText converter = new HtmlToText();
-            // HTML_TAG_PATTERN is anchored at both ends without the Multiline option. It therefore
-            // replaces the converted text only when the whole text consists of letters and digits,
-            // and otherwise leaves it unchanged.
+            // HTML_TAG_PATTERN removes any tag left in the converted text, such as one that was
+            // written with entities in the page.
             return Regex.Replace(converter.Convert(inputString), HTML_TAG_PATTERN, string.Empty);
 
         }
