@@ -137,8 +137,6 @@ namespace Android.Util
 
     public enum ComplexUnitType
     {
-        Px = 0,
-        Dip = 1,
         Sp = 2,
     }
 }
@@ -189,7 +187,6 @@ namespace Android.OS
 
     public enum BuildVersionCodes
     {
-        Honeycomb = 11,
         M = 23,
     }
 
@@ -840,7 +837,6 @@ namespace Android.Widget
 
     public enum Orientation
     {
-        Horizontal = 0,
         Vertical = 1,
     }
 
@@ -856,7 +852,6 @@ namespace Android.Widget
     public enum ToastLength
     {
         Short = 0,
-        Long = 1,
     }
 
     public class Toast : Java.Lang.Object
@@ -906,8 +901,6 @@ namespace Android.Webkit
         public enum PluginState
         {
             On = 0,
-            OnDemand = 1,
-            Off = 2,
         }
     }
 

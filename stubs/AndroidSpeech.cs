@@ -21,7 +21,6 @@ namespace Android.Speech.Tts
     public enum QueueMode
     {
         Flush = 0,
-        Add = 1,
     }
 
     public abstract class UtteranceProgressListener : Java.Lang.Object

@@ -120,13 +120,13 @@ namespace Draverel
                     break;
                 case "type":
                     var address = top.FindViewById<EditText>(ResourceId("Id", "editText1"));
-                    address.SetTextFromUser(argument);
-                    address.RaiseKey(KeyEventActions.Down, Keycode.Enter);
-                    address.RaiseKey(KeyEventActions.Up, Keycode.Enter);
+                    address?.SetTextFromUser(argument);
+                    address?.RaiseKey(KeyEventActions.Down, Keycode.Enter);
+                    address?.RaiseKey(KeyEventActions.Up, Keycode.Enter);
                     break;
                 case "tap":
-                    var page = top.Views().OfType<WebView>().First();
-                    if (!page.Client.ShouldOverrideUrlLoading(page, argument))
+                    var page = top.Views().OfType<WebView>().FirstOrDefault();
+                    if (page != null && !page.Client.ShouldOverrideUrlLoading(page, argument))
                     {
                         page.LoadUrl(argument);
                     }

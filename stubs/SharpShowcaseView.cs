@@ -68,9 +68,6 @@ namespace SharpShowcaseView.Targets
 
         public enum Type
         {
-            Spinner,
-            Home,
-            Title,
             Overflow,
         }
     }
