@@ -982,7 +982,7 @@ namespace Android.Webkit
 
         void Load(string url, string shown)
         {
-            if (url != this.Url || shown != this.history[this.current].Shown)
+            if (this.current < 0 || this.history[this.current] != (url, shown))
             {
                 this.history.RemoveRange(this.current + 1, this.history.Count - this.current - 1);
                 this.history.Add((url, shown));

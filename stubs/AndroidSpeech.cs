@@ -108,21 +108,17 @@ namespace Android.Speech.Tts
                 espeak.StandardInput.Write(text);
                 espeak.StandardInput.Close();
                 espeak.WaitForExit();
-                bool written = espeak.ExitCode == 0 && File.Exists(filename);
-                if (written)
+                if (espeak.ExitCode == 0 && File.Exists(filename))
                 {
                     Device.Print("tts", "wrote " + filename);
-                }
-                if (utteranceId != null)
-                {
-                    if (written)
+                    if (utteranceId != null)
                     {
                         this.listener?.OnDone(utteranceId);
                     }
-                    else
-                    {
-                        this.listener?.OnError(utteranceId);
-                    }
+                }
+                else if (utteranceId != null)
+                {
+                    this.listener?.OnError(utteranceId);
                 }
             });
             return OperationResult.Success;
