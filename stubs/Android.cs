@@ -62,6 +62,23 @@ namespace Java.Lang
     {
     }
 
+    /// <summary>
+    /// What the platform's Java code throws into C#: a System.Exception, but no SystemException.
+    /// </summary>
+    public class Exception : System.Exception
+    {
+        public Exception(string message) : base(message)
+        {
+        }
+    }
+
+    public class IllegalStateException : Exception
+    {
+        public IllegalStateException() : base(null)
+        {
+        }
+    }
+
     public class String : Object, ICharSequence
     {
         readonly string value;
@@ -80,6 +97,13 @@ namespace Java.Lang
 
 namespace Java.IO
 {
+    public class IOException : Java.Lang.Exception
+    {
+        public IOException(string message) : base(message)
+        {
+        }
+    }
+
     public class File : Java.Lang.Object
     {
         public File(string path)

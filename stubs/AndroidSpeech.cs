@@ -157,11 +157,18 @@ namespace Android.Media
         {
         }
 
+        /// <summary>
+        /// Takes a source only when idle (new or reset), as Android's player does.
+        /// </summary>
         public void SetDataSource(Context context, Android.Net.Uri uri)
         {
+            if (this.path != null)
+            {
+                throw new Java.Lang.IllegalStateException();
+            }
             if (!File.Exists(uri.Path))
             {
-                throw new FileNotFoundException("No audio file at " + uri.Path);
+                throw new Java.IO.IOException("No audio file at " + uri.Path);
             }
             this.path = uri.Path;
         }
@@ -188,7 +195,7 @@ namespace Android.Media
                     return;
                 }
             }
-            throw new IOException("Not a WAV file: " + this.path);
+            throw new Java.IO.IOException("Not a WAV file: " + this.path);
         }
 
         /// <summary>

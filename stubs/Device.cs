@@ -50,6 +50,7 @@ namespace Draverel
             Directory.CreateDirectory(this.Folder);
             this.uiThread = new Thread(() =>
             {
+                SynchronizationContext.SetSynchronizationContext(new UiContext(this));
                 foreach (var work in this.queue.GetConsumingEnumerable())
                 {
                     this.Guard(work);
@@ -285,6 +286,35 @@ namespace Draverel
                 e = (e as TargetInvocationException)?.InnerException ?? e;
                 Print("crash", e.GetType().Name + ": " + e.Message);
                 this.ended = true;
+            }
+        }
+
+        /// <summary>
+        /// The UI thread's context, as Android's main looper gives one: an await there resumes on
+        /// the UI thread, and an async void method keeps the device busy until it ends.
+        /// </summary>
+        class UiContext : SynchronizationContext
+        {
+            readonly Device device;
+
+            internal UiContext(Device device)
+            {
+                this.device = device;
+            }
+
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                this.device.Post(() => d(state));
+            }
+
+            public override void OperationStarted()
+            {
+                Interlocked.Increment(ref this.device.pending);
+            }
+
+            public override void OperationCompleted()
+            {
+                Interlocked.Decrement(ref this.device.pending);
             }
         }
 
