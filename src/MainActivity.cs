@@ -84,13 +84,14 @@ namespace Draverel
             if (speak != null)
             {
                 // While synthesized audio is playing, leaving the activity pauses playback
-                // (argument 1, as the Pause button uses) and keeps the page. Otherwise the URL is
-                // remembered and the WebView is blanked, and OnResume reloads it.
+                // (argument 1, as the Pause button uses) and keeps the page, so there is nothing to
+                // reload. Otherwise the URL is remembered and the WebView is blanked, and OnResume
+                // reloads it.
                 if ((speak.Processed == true) && (mPlayer != null) && (mPlayer.IsPlaying == true))
                 {
                     speak.playMediaPlayer(1);
                     mProgressDialog.Dismiss();
-                    _SavedURL = webView.Url;
+                    _SavedURL = null;
                 }
                 else
                 {                    
@@ -111,9 +112,12 @@ namespace Draverel
         {
             base.OnResume();
 
-            // Reloads the address saved in OnPause. This pairs with the blanking there, so both
-            // branches of OnPause must set _SavedURL.
-            webView.LoadUrl(_SavedURL);
+            // Reloads the address saved in OnPause when it blanked the page. Every branch of OnPause
+            // sets _SavedURL; it is null on the first start and when the page was kept.
+            if (_SavedURL != null)
+            {
+                webView.LoadUrl(_SavedURL);
+            }
         }
 
         protected override void OnCreate(Bundle bundle)
@@ -172,7 +176,7 @@ namespace Draverel
                 {
                     string searchString;
 
-                    if (edittext.Text.LastIndexOf("http://") == -1)
+                    if ((edittext.Text.LastIndexOf("http://") == -1) && (edittext.Text.LastIndexOf("https://") == -1))
                     {
                         searchString = "http://" + edittext.Text;
                     }
@@ -183,14 +187,14 @@ namespace Draverel
 
                         
                     // Text that fails the platform's web URL pattern is sent to Google as a
-                    // search, using the raw typed text as the query.
+                    // search, using the typed text, URL-encoded, as the query.
                     if (Android.Util.Patterns.WebUrl.Matcher(searchString).Matches())
                     {
                         webView.LoadUrl(searchString);
                     }
                     else
                     {
-                        webView.LoadUrl("https://www.google.com/search?q=" + edittext.Text);
+                        webView.LoadUrl("https://www.google.com/search?q=" + WebUtility.UrlEncode(edittext.Text));
                     }
 
                     // Marks Enter as consumed only after a load was started. Every other key stays
@@ -416,14 +420,15 @@ namespace Draverel
                         
                            new Thread(new ThreadStart(delegate
                           {
-                              RunOnUiThread(() =>
+                              RunOnUiThread(async () =>
                               {
                                 try
                                 {
                                     // Clears the previous article so stale text is never
-                                    // synthesized if extraction produces nothing.
+                                    // synthesized if extraction produces nothing. The page is
+                                    // fetched without blocking the UI thread.
                                     WebPageString = "";
-                                    getText(webView.Url.ToString());
+                                    await getText(webView.Url.ToString());
 
                                     var myTTS = new Dictionary<string, string>();
                                     const string ttsID = "wpta";
@@ -433,11 +438,16 @@ namespace Draverel
                                     string path2 = root + FILENAME;
 
                                     // A fresh synthesis happens only when no processed audio
-                                    // exists and nothing is playing. The progress dialog shows
-                                    // only if the engine accepted the request. Otherwise the
-                                    // existing file is resumed with argument 0.
+                                    // exists, nothing is playing and the page gave text to read.
+                                    // The progress dialog shows only if the engine accepted the
+                                    // request. Otherwise the existing file is resumed with
+                                    // argument 0.
                                     if ((speak.Processed == false) && (mPlayer.IsPlaying == false))
                                     {
+                                        if (WebPageString == "")
+                                        {
+                                            return;
+                                        }
                                         OperationResult result2 = speak.SynToFile(WebPageString, myTTS, path2);
 
                                         if (result2 == OperationResult.Success)
@@ -612,17 +622,15 @@ namespace Draverel
 			try
 			{	
                 HttpWebRequest requestReader = (HttpWebRequest)WebRequest.Create(sText);
-				requestReader.ContentType = "application/x-www-form-urlencoded";
-				requestReader.Method = "POST";
-				requestReader.GetRequestStream();
+				requestReader.Method = "GET";
 
-				HttpWebResponse responseReader = (HttpWebResponse)requestReader.GetResponse();
+				using HttpWebResponse responseReader = (HttpWebResponse)await requestReader.GetResponseAsync();
 
 				System.IO.Stream streamResponse = responseReader.GetResponseStream();
-				StreamReader streamRead = new StreamReader (streamResponse);
+				using StreamReader streamRead = new StreamReader (streamResponse);
 
                 //Retrieve full text from URL
-                RawText = streamRead.ReadToEnd();
+                RawText = await streamRead.ReadToEndAsync();
                 // Site trimming below works on fixed character offsets and text markers in the
                 // stripped text. A change to StripHTML or HtmlToText shifts every offset.
                 WebPageString = StripHTML(RawText);
@@ -751,6 +759,8 @@ namespace Draverel
             }
 			catch (SystemException ex)
 			{
+                // Nothing is read from a page that failed to load or trim.
+                WebPageString = "";
                 new Thread(new ThreadStart(delegate
                 {
 

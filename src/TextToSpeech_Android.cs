@@ -50,11 +50,11 @@ namespace Draverel
 		}
 		protected override void Dispose(bool disposing)
 		{
-			speaker.Stop();
-			speaker.Shutdown();
-			mMediaPlayer.Stop();
-			mMediaPlayer.Release();
-			_ProgDiag.Dismiss();
+			speaker?.Stop();
+			speaker?.Shutdown();
+			mMediaPlayer?.Stop();
+			mMediaPlayer?.Release();
+			_ProgDiag?.Dismiss();
 			base.Dispose(disposing);
 		}
 
@@ -122,12 +122,13 @@ namespace Draverel
 			mMediaPlayer.SetAudioStreamType(Android.Media.Stream.Music);
 			try
 			{
-				// Android's SetDataSource and Prepare throw Java exceptions; a failure here leaves
-				// the player unprepared, so the Start call that follows may not play.
+				// Android's SetDataSource and Prepare throw Java exceptions, which are no
+				// SystemException; a failure here leaves the player unprepared, so the Start call
+				// that follows may not play.
 				mMediaPlayer.SetDataSource(Application.Context, myUri);
 				mMediaPlayer.Prepare();
 			}
-			catch (SystemException)
+			catch (Exception)
 			{
 				
 			}

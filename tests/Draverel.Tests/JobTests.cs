@@ -41,7 +41,7 @@ namespace Draverel.Tests
 
             Assert.Contains("page: http://example.com/a", lines);
             Assert.Contains("page: http://example.com/b", lines);
-            Assert.Contains("page: https://www.google.com/search?q=cats and dogs", lines);
+            Assert.Contains("page: https://www.google.com/search?q=cats+and+dogs", lines);
         }
 
         [Fact]
@@ -130,7 +130,7 @@ namespace Draverel.Tests
             string[] lines = Phone.Run("type " + first, "leave", "return", "type " + second, "menu Play Button", "leave", "return");
 
             var afterFirst = lines.SkipWhile(l => l != "page: http://" + first).Where(l => l.StartsWith("page:") || l.StartsWith("player: pause"));
-            Assert.Equal(new[] { "page: http://" + first, "page: blank", "page: http://" + first, "page: http://" + second, "player: pause", "page: http://" + second, "page: blank" }, afterFirst);
+            Assert.Equal(new[] { "page: http://" + first, "page: blank", "page: http://" + first, "page: http://" + second, "player: pause", "page: blank" }, afterFirst);
         }
 
         [Fact]

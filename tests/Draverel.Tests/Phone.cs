@@ -34,9 +34,9 @@ namespace Draverel.Tests
                 while (true)
                 {
                     var context = server.GetContext();
-                    bool found = pages.TryGetValue(context.Request.Url.AbsolutePath, out string html) && html != null;
+                    bool found = pages.TryGetValue(context.Request.Url.AbsolutePath, out string html) && html != null && context.Request.HttpMethod == "GET";
                     context.Response.StatusCode = found ? 200 : 404;
-                    byte[] body = Encoding.UTF8.GetBytes(html ?? "");
+                    byte[] body = Encoding.UTF8.GetBytes(found ? html : "");
                     context.Response.OutputStream.Write(body, 0, body.Length);
                     context.Response.Close();
                 }
@@ -44,8 +44,8 @@ namespace Draverel.Tests
         }
 
         /// <summary>
-        /// Serves the HTML at the path (null: answers 404) and gives the address to type, without
-        /// http://.
+        /// Serves the HTML at the path to GET (null, or another method: answers 404) and gives the
+        /// address to type, without http://.
         /// </summary>
         public static string Serve(string path, string html)
         {

@@ -43,12 +43,14 @@ namespace Draverel.Tests
         }
 
         [Fact]
-        public void PlayToastsWhenThereIsNothingToReadOrTheFetchFails()
+        public void PlayToastsWhenThereIsNothingToReadOrTheFetchFailsAndPlaysOn()
         {
+            string page = Phone.Serve("/again", "<h1>A headline for the local news test</h1><p>An article that is read aloud for a few seconds.</p>");
             string empty = Phone.Serve("/empty", "<html><body></body></html>");
-            string[] lines = Phone.Run("type " + empty, "menu Play Button", "type " + Phone.Serve("/missing", null), "menu Play Button");
+            string[] lines = Phone.Run("type " + empty, "menu Play Button", "type " + page, "menu Play Button", "menu Pause Button", "type " + Phone.Serve("/missing", null), "menu Play Button", "menu Pause Button", "type " + page, "menu Play Button");
 
             Assert.Equal(new[] { "toast: Nothing to read.", "toast: The remote server returned an error: (404) Not Found." }, lines.Where(l => l.StartsWith("toast:")));
+            Assert.Equal(2, lines.Count(l => l.StartsWith("tts: wrote")));
         }
     }
 }
