@@ -219,7 +219,7 @@ namespace Draverel
         {
             // API level 11 is the first level with View.Alpha, so DimView does nothing on older
             // devices.
-            return (int)Android.OS.Build.VERSION.SdkInt >= 11;
+            return Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Honeycomb;
         }
         public override void OnConfigurationChanged(Android.Content.Res.Configuration newConfig)
         {

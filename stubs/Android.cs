@@ -211,6 +211,7 @@ namespace Android.OS
 
     public enum BuildVersionCodes
     {
+        Honeycomb = 11,
         M = 23,
     }
 
