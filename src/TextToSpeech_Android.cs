@@ -60,18 +60,16 @@ namespace Draverel
 
 		public void Speak(string text)
 		{
-			var c = Application.Context;
 			toSpeak = text;
 			// With no engine yet, the text is kept in toSpeak and spoken from OnInit once the new
 			// engine reports Success.
 			if (speaker == null)
 			{
-				speaker = new TextToSpeech(c, this);
+				speaker = new TextToSpeech(Application.Context, this);
 			}
 			else
 			{
-				var p = new Dictionary<String, String>();
-				speaker.Speak(toSpeak, QueueMode.Flush, p);
+				speaker.Speak(toSpeak, QueueMode.Flush, new Dictionary<String, String>());
 			}
 				}
 
@@ -170,9 +168,8 @@ namespace Draverel
 		{
 			if (speaker != null)
 			{
-				var p = new Dictionary<String, String>();
 				// Queues 1250 ms of silence and, with Flush, drops anything still queued.
-				speaker.PlaySilence (1250, QueueMode.Flush, p);
+				speaker.PlaySilence (1250, QueueMode.Flush, new Dictionary<String, String>());
 			}
 		}
 
@@ -189,8 +186,7 @@ namespace Draverel
 			try 
 			{
 				toSpeak = text;
-				var result = speaker.SynthesizeToFile (text, hashTable, filename);
-				return result;
+				return speaker.SynthesizeToFile (text, hashTable, filename);
 			}
 			catch (SystemException) 
 			{
@@ -203,9 +199,8 @@ namespace Draverel
 		{
 	        if (status.Equals(OperationResult.Success)) 
 			{
-				var p = new Dictionary<String, String>();
 				if (toSpeak != null)
-					speaker.Speak(toSpeak, QueueMode.Flush, p);
+					speaker.Speak(toSpeak, QueueMode.Flush, new Dictionary<String, String>());
 				}
 		}
 	}
