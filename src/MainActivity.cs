@@ -134,8 +134,7 @@ namespace Draverel
             this.interstitial = new InterstitialAd(this);
             this.interstitial.AdUnitId = MY_AD_UNIT_ID;
 
-            var requestbuilder = new AdRequest.Builder();
-            this.interstitial.LoadAd(requestbuilder.Build());
+            this.interstitial.LoadAd(new AdRequest.Builder().Build());
             // The listener shows the ad as soon as it finishes loading, so an interstitial appears
             // on startup without displayInterstitial being called.
             this.interstitial.AdListener = new DraverelAddListner(interstitial);
@@ -319,8 +318,6 @@ namespace Draverel
             sv.SetOnShowcaseEventListener(this);
             sv.AnimateGesture(1000,200, 200, 200);
 
-            var resources = this.Resources;
-
             // ShowHelp can run before the menu is built, so the speech helper is created here if
             // needed.
             if (speak == null)
@@ -328,8 +325,7 @@ namespace Draverel
                 speak = new TextToSpeech_Android(mPlayer, mProgressDialog, actionStop);
             }
 
-            string strText = resources.GetString(NorraLor.Resource.String.demoShowcaseView1);
-            speak.Speak(strText);
+            speak.Speak(this.Resources.GetString(NorraLor.Resource.String.demoShowcaseView1));
         }
 
  
@@ -433,9 +429,7 @@ namespace Draverel
                                     var myTTS = new Dictionary<string, string>();
                                     const string ttsID = "wpta";
                                     myTTS.Add("utteranceId", ttsID);
-                                    string root = Android.OS.Environment.ExternalStorageDirectory.AbsolutePath;
-
-                                    string path2 = root + FILENAME;
+                                    string path = Android.OS.Environment.ExternalStorageDirectory.AbsolutePath + FILENAME;
 
                                     // A fresh synthesis happens only when no processed audio
                                     // exists, nothing is playing and the page gave text to read.
@@ -448,9 +442,7 @@ namespace Draverel
                                         {
                                             return;
                                         }
-                                        OperationResult result2 = speak.SynToFile(WebPageString, myTTS, path2);
-
-                                        if (result2 == OperationResult.Success)
+                                        if (speak.SynToFile(WebPageString, myTTS, path) == OperationResult.Success)
                                         {
                                               mProgressDialog.Show();
                                         }
@@ -626,8 +618,7 @@ namespace Draverel
 
 				using HttpWebResponse responseReader = (HttpWebResponse)await requestReader.GetResponseAsync();
 
-				System.IO.Stream streamResponse = responseReader.GetResponseStream();
-				using StreamReader streamRead = new StreamReader (streamResponse);
+				using StreamReader streamRead = new StreamReader (responseReader.GetResponseStream());
 
                 //Retrieve full text from URL
                 RawText = await streamRead.ReadToEndAsync();
