@@ -609,11 +609,11 @@ namespace Draverel
 
 
         //Gets text to read from site
-		private async Task getText(string sText)
+		private async Task getText(string url)
 		{		
 			try
 			{	
-                HttpWebRequest requestReader = (HttpWebRequest)WebRequest.Create(sText);
+                HttpWebRequest requestReader = (HttpWebRequest)WebRequest.Create(url);
 				requestReader.Method = "GET";
 
 				using HttpWebResponse responseReader = (HttpWebResponse)await requestReader.GetResponseAsync();
